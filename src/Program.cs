@@ -1,0 +1,37 @@
+using System;
+using System.Windows.Forms;
+
+namespace ADLDownload
+{
+    internal static class Program
+    {
+        public static long id;
+
+        [STAThread]
+        private static void Main(string[] cmdArgs)
+        {
+            // The arguments are rejoined with spaces and then split on '|', so the values can
+            // themselves contain spaces. With no '|', the whole line is one element.
+            string text = string.Join(" ", cmdArgs);
+            string[] array = new string[1] { text };
+            if (text.Contains("|"))
+            {
+                array = text.Split(new char[1] { '|' });
+            }
+            Log log = Log.InstanceUsingFolderAndFilePrefix(Application.StartupPath, "ADLDownload_Err_");
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            try
+            {
+                Application.Run(new Main(array, log));
+                // Logged only after the form closes normally; exceptions escaping Run are logged
+                // instead.
+                log.Print("Closed", LogType.Debug, id);
+            }
+            catch (Exception ex)
+            {
+                log.Print(ex.Message, LogType.General, 0L);
+            }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace ADLDownload
+{
+    public class Utils
+    {
+        /// <summary>
+        /// Best effort: returns at most length characters with whitespace trimmed, or an empty
+        /// string on any failure. The encoding is UTF-8 unless a BOM says otherwise.
+        /// </summary>
+        public static string ReadFileUpToLength(string filePath, int length)
+        {
+            string result = string.Empty;
+            try
+            {
+                char[] array = new char[length];
+                int count;
+                using (StreamReader streamReader = new StreamReader(filePath, Encoding.UTF8, true))
+                {
+                    count = streamReader.ReadBlock(array, 0, length);
+                }
+                result = new string(array, 0, count).Trim();
+            }
+            catch
+            {
+            }
+            return result;
+        }
+
+        public static string FileNameFromURL(string url)
+        {
+            return Path.GetFileName(url.Replace("/", "\\"));
+        }
+    }
+}
