@@ -5,6 +5,9 @@ namespace ADLDownload
 {
     internal static class Program
     {
+        /// <summary>
+        /// Stays 0 until Main reads its window handle. Log entries pass it as a tag.
+        /// </summary>
         public static long id;
 
         [STAThread]
@@ -19,6 +22,8 @@ namespace ADLDownload
                 array = text.Split(new char[1] { '|' });
             }
             Log log = Log.InstanceUsingFolderAndFilePrefix(Application.StartupPath, "ADLDownload_Err_");
+            // The form receives this same instance, so startup and download entries share one log.
+            log.Print("Starting ADLDownload: " + Utils.CommandLineArgsToString(cmdArgs), LogType.Debug);
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             try

@@ -7,7 +7,7 @@ namespace ADLDownload
     /// <summary>
     /// Various helper utilities specific to the application domain.
     /// </summary>
-    public static class Utils
+    public static partial class Utils
     {
         /// <summary>
         /// Joins the arguments with single spaces for logging. An empty array gives an empty

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace ADLDownload
 {
-    public class Utils
+    public static partial class Utils
     {
         /// <summary>
         /// Best effort: returns at most length characters with whitespace trimmed, or an empty
@@ -27,11 +27,6 @@ namespace ADLDownload
             {
             }
             return result;
-        }
-
-        public static string FileNameFromURL(string url)
-        {
-            return Path.GetFileName(url.Replace("/", "\\"));
         }
     }
 }

@@ -27,7 +27,7 @@ namespace ADLDownload
             {
                 return false;
             }
-            Log.Instance.Print(string.Format("RegisterWindowMessage-->message:{0}", targetWindowName), LogType.Debug, Program.id);
+            Log.Instance.Print(string.Format("RegisterWindowMessage-->message:{0}", message), LogType.Debug, Program.id);
             // RegisterWindowMessage returns the same id for the same string in every process, so
             // the receiver must register the identical text.
             uint num = RegisterWindowMessage(message);
