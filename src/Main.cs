@@ -278,7 +278,7 @@ namespace ADLDownload
             {
                 // On failure the form stays open with the button re-enabled, so the user can try
                 // again.
-                if (e.Error == null)
+                if (e.Status == DownloadFileStatus.DownloadFile_Successful)
                 {
                     MessageBox.Show("File downloaded to: " + e.Destination);
                     shutDown();
