@@ -63,17 +63,19 @@ namespace ADLDownload
         {
             bool result = false;
 
-            HttpWebRequest webRequest = HttpWebRequest.Create(url) as HttpWebRequest;
-            webRequest.Timeout = 5000; // miliseconds
-            webRequest.Method = "HEAD";
-
             HttpWebResponse webResponse;
             try
             {
+                // A scheme other than http or https gives no HttpWebRequest, and so false too.
+                HttpWebRequest webRequest = HttpWebRequest.Create(url) as HttpWebRequest;
+                webRequest.Timeout = 5000; // miliseconds
+                webRequest.Method = "HEAD";
+
                 // Non-success statuses throw WebException and end up false. Other 2xx codes such
                 // as 204 also give false.
                 webResponse = webRequest.GetResponse() as HttpWebResponse;
                 result = webResponse.StatusCode == HttpStatusCode.OK;
+                webResponse.Close();
             }
             catch 
             {/* Any exception will returns false.*/  }

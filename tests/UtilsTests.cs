@@ -15,6 +15,7 @@ namespace ADLDownload.Tests
                 Assert.True(Utils.isValidHTTPUri(served.Url + "file.bin"));
                 Assert.False(Utils.isValidHTTPUri(missing.Url + "file.bin"));
                 Assert.False(Utils.isValidHTTPUri("folder/file.bin"));
+                Assert.False(Utils.isValidHTTPUri("file:///tmp/file.bin"));
             }
         }
 
