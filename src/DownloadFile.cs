@@ -57,6 +57,12 @@ namespace ADLDownload
                 this.copyTempToDestination(downloadFileEventArgs);
             }
 
+            // The temp file is removed whether or not the copy ran.
+            if (downloadFileEventArgs != null)
+            {
+                File.Delete(downloadFileEventArgs.TempFilePath);
+            }
+
             // Subscribers are always notified, whether or not the copy ran; Status tells them
             // which way it went.
             onDownloadComplete(downloadFileEventArgs);
@@ -110,7 +116,7 @@ namespace ADLDownload
         {
             try
             {
-                // Overwrites an existing destination; the temp file is left in place afterwards.
+                // Overwrites an existing destination.
                 File.Copy(e.TempFilePath, e.Destination, true);
                 e.Status = DownloadFileStatus.DownloadFile_Successful;
             }

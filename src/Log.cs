@@ -95,9 +95,7 @@ namespace ADLDownload
                 {
                     using (StreamWriter streamWriter = new StreamWriter(fileStream))
                     {
-                        // "hh" is a 12-hour clock with no AM/PM, so morning and evening entries
-                        // show the same times.
-                        streamWriter.WriteLine(string.Format("{0}  -->  {1}{2}", now.ToString("hh:mm:ss"), value, message));
+                        streamWriter.WriteLine(string.Format("{0}  -->  {1}{2}", now.ToString("HH:mm:ss"), value, message));
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
