@@ -43,10 +43,10 @@ namespace ADLDownload
         /// Overwrites the folder and prefix on the single shared instance, so the last call applies
         /// to every caller.
         /// </summary>
-        public static Log InstanceUsingFolderAndFilePrefix(string loggingDir, string logFileName)
+        public static Log InstanceUsingFolderAndFilePrefix(string loggingDir, string logFilePrefix)
         {
             Instance.loggingFolder = Path.Combine(loggingDir, Logs);
-            Instance.logFilePrefix = logFileName;
+            Instance.logFilePrefix = logFilePrefix;
             Instance.CreateLogsFolder(Instance.loggingFolder);
             return Instance;
         }
@@ -81,21 +81,21 @@ namespace ADLDownload
                 }
                 DateTime now = DateTime.Now;
                 // One file per day, for example ADLDownload_Err_05-03-2024.log.
-                string text = Path.Combine(loggingFolder, string.Format("{0}{1}.log", logFilePrefix, now.ToString("dd-MM-yyyy")));
-                if (!File.Exists(text))
+                string logFilePath = Path.Combine(loggingFolder, string.Format("{0}{1}.log", logFilePrefix, now.ToString("dd-MM-yyyy")));
+                if (!File.Exists(logFilePath))
                 {
-                    File.Create(text).Close();
+                    File.Create(logFilePath).Close();
                 }
-                string value = string.Empty;
+                string handleText = string.Empty;
                 if (handle != 0L)
                 {
-                    value = string.Format("ID: {0}\t", handle);
+                    handleText = string.Format("ID: {0}\t", handle);
                 }
-                using (FileStream fileStream = new FileStream(text, FileMode.Append))
+                using (FileStream fileStream = new FileStream(logFilePath, FileMode.Append))
                 {
                     using (StreamWriter streamWriter = new StreamWriter(fileStream))
                     {
-                        streamWriter.WriteLine(string.Format("{0}  -->  {1}{2}", now.ToString("HH:mm:ss"), value, message));
+                        streamWriter.WriteLine(string.Format("{0}  -->  {1}{2}", now.ToString("HH:mm:ss"), handleText, message));
                         streamWriter.Flush();
                         streamWriter.Close();
                     }
@@ -103,7 +103,7 @@ namespace ADLDownload
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
             }
         }
     }

@@ -15,11 +15,11 @@ namespace ADLDownload
         {
             // The arguments are rejoined with spaces and then split on '|', so the values can
             // themselves contain spaces. With no '|', the whole line is one element.
-            string text = string.Join(" ", cmdArgs);
-            string[] array = new string[1] { text };
-            if (text.Contains("|"))
+            string commandLine = string.Join(" ", cmdArgs);
+            string[] args = new string[] { commandLine };
+            if (commandLine.Contains("|"))
             {
-                array = text.Split(new char[1] { '|' });
+                args = commandLine.Split('|');
             }
             Log log = Log.InstanceUsingFolderAndFilePrefix(Application.StartupPath, "ADLDownload_Err_");
             // The form receives this same instance, so startup and download entries share one log.
@@ -28,7 +28,7 @@ namespace ADLDownload
             Application.SetCompatibleTextRenderingDefault(false);
             try
             {
-                Application.Run(new Main(array, log));
+                Application.Run(new Main(args, log));
                 // Logged only after the form closes normally; exceptions escaping Run are logged
                 // instead.
                 log.Print("Closed", LogType.Debug, id);

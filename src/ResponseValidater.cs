@@ -36,16 +36,15 @@ namespace ADLDownload
             }
             e.Message = string.Format("url:{0}  --  dest:{1}  --  Msg:{2}", e.URL, e.Destination, e.Error.Message);
             e.Status = DownloadFileStatus.DownloadFile_ErrorOther;
-            WebException ex = e.Error as WebException;
-            if (ex == null)
+            WebException webException = e.Error as WebException;
+            if (webException == null)
             {
                 return false;
             }
-            HttpWebResponse httpWebResponse = ex.Response as HttpWebResponse;
+            HttpWebResponse httpWebResponse = webException.Response as HttpWebResponse;
             if (httpWebResponse != null)
             {
-                HttpStatusCode statusCode = httpWebResponse.StatusCode;
-                switch (statusCode)
+                switch (httpWebResponse.StatusCode)
                 {
                     case HttpStatusCode.BadRequest:
                     case HttpStatusCode.NotFound:

@@ -15,13 +15,13 @@ namespace ADLDownload
             string result = string.Empty;
             try
             {
-                char[] array = new char[length];
+                char[] buffer = new char[length];
                 int count;
                 using (StreamReader streamReader = new StreamReader(filePath, Encoding.UTF8, true))
                 {
-                    count = streamReader.ReadBlock(array, 0, length);
+                    count = streamReader.ReadBlock(buffer, 0, length);
                 }
-                result = new string(array, 0, count).Trim();
+                result = new string(buffer, 0, count).Trim();
             }
             catch
             {

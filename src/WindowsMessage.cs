@@ -22,21 +22,21 @@ namespace ADLDownload
         public static bool SendMessage(string targetWindowName, string message)
         {
             Log.Instance.Print(string.Format("FindWindow-->target:{0}", targetWindowName), LogType.Debug, Program.id);
-            IntPtr intPtr = FindWindow(null, targetWindowName);
-            if (intPtr == IntPtr.Zero)
+            IntPtr targetHwnd = FindWindow(null, targetWindowName);
+            if (targetHwnd == IntPtr.Zero)
             {
                 return false;
             }
             Log.Instance.Print(string.Format("RegisterWindowMessage-->message:{0}", message), LogType.Debug, Program.id);
             // RegisterWindowMessage returns the same id for the same string in every process, so
             // the receiver must register the identical text.
-            uint num = RegisterWindowMessage(message);
-            if (num == 0)
+            uint messageId = RegisterWindowMessage(message);
+            if (messageId == 0)
             {
                 return false;
             }
-            Log.Instance.Print(string.Format("CallBackToWindow-->targetHwnd:{0} msgHwnd:{1} target:{2} message:{3}", intPtr, num, targetWindowName, message), LogType.Debug, Program.id);
-            SendMessage(intPtr, num, UIntPtr.Zero, IntPtr.Zero);
+            Log.Instance.Print(string.Format("CallBackToWindow-->targetHwnd:{0} msgHwnd:{1} target:{2} message:{3}", targetHwnd, messageId, targetWindowName, message), LogType.Debug, Program.id);
+            SendMessage(targetHwnd, messageId, UIntPtr.Zero, IntPtr.Zero);
             return true;
         }
     }
