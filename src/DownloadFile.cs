@@ -146,7 +146,7 @@ namespace ADLDownload
                 // Creates a zero-byte file right away so the name is reserved before WebClient
                 // writes to it.
                 downloadFileEventArgs.TempFilePath = Path.GetTempFileName();
-                logger.Print(string.Format("webClientDownloadFile--> url:{0} fileName:{1}", uri.ToString(), downloadFileEventArgs.TempFilePath), LogType.Debug, Program.id);
+                logger.Print(string.Format("webClientDownloadFile--> url:{0} fileName:{1}", uri, downloadFileEventArgs.TempFilePath), LogType.Debug, Program.id);
                 webClient.DownloadFileAsync(uri, downloadFileEventArgs.TempFilePath, downloadFileEventArgs);
                 return;
             }

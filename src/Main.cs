@@ -138,7 +138,7 @@ namespace ADLDownload
                 return;
 
             // 2. ask user to confirm the filename and Path to get file
-            string path = safeFileTo();
+            string path = saveFileTo();
 
             // 3. check if valid filename
             if (!validatedestPath(path))
@@ -216,7 +216,7 @@ namespace ADLDownload
         /// the filename of the URL is displayed.
         /// </summary>
         /// <returns></returns>
-        private string safeFileTo()
+        private string saveFileTo()
         {
             SaveFileDialog sfd = new SaveFileDialog();
 
@@ -261,7 +261,7 @@ namespace ADLDownload
             logger.Print(String.Format("DownloadFileCompleted--> url:{0} dest:{1} status:{2}",
                 e.URL,
                 e.Destination,
-                e.Status.ToString()), LogType.Debug, Program.id);
+                e.Status), LogType.Debug, Program.id);
 
             // In hidden mode the caller gets the status whether or not the download failed, and
             // the app always closes afterwards.
